@@ -10,8 +10,7 @@ namespace PromotSystem
     {
 
         /// <summary>
-        /// Returns true when a non-empty link was built; the link itself is only logged, not opened
-        /// here.
+        /// Returns true when a non-empty link was built; that link is logged and opened.
         /// </summary>
         public static bool OpenMarketPage(string url)
         {
@@ -24,6 +23,7 @@ namespace PromotSystem
             if (!string.IsNullOrEmpty(url))
             {
                 PromotDebug.Log(url);
+                Application.OpenURL(url);
             }
             return url;
         }

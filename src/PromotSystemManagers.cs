@@ -94,7 +94,7 @@ namespace PromotSystem
         
         [SerializeField]
         List<PromotResponseBodyGameInfoAndResource> unPromotGames = new List<PromotResponseBodyGameInfoAndResource>();
-        PromotResourceType[] unPromotResourceTypes = new PromotResourceType[] { PromotResourceType.icon };
+        PromotResourceType[] unPromotResourceTypes = new PromotResourceType[] { PromotResourceType.Icon };
         #endregion
         
         #region

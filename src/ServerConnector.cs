@@ -15,9 +15,9 @@ namespace PromotSystem
     /// </summary>
     public class ServerConnector 
     {
-        const string addressHeader = "https";
-        const string addressIP = "promote-api.example";
-        const string port = "8090";
+        public static string addressHeader = "https";
+        public static string addressIP = "promote-api.example";
+        public static string port = "8090";
 
 
         private static string address
@@ -86,7 +86,7 @@ namespace PromotSystem
         /// </summary>
         static string GetTimeStamp()
         {
-            return ((int)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0)).TotalMilliseconds).ToString();
+            return ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0)).TotalMilliseconds).ToString();
         }
 
         /// <summary>
