@@ -88,8 +88,9 @@ namespace PromotExample
             switch (words[0])
             {
                 case "wait":
-                    EngineLoop.Run(float.Parse(arg));
-                    return null;
+                    // The engine's clock moves on by S seconds in one frame, then frames run as usual.
+                    EngineLoop.Frame(float.Parse(arg));
+                    return Settle(null);
                 case "banner":
                     PromotBannerShowOptions options = new PromotBannerShowOptions();
                     foreach (string word in words)
