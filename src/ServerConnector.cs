@@ -272,7 +272,16 @@ namespace PromotSystem
             
             // Supplying post data makes WWW send a POST with the UTF-8 JSON as the body.
             WWW www = new WWW(url, System.Text.Encoding.UTF8.GetBytes(bodyJson));
-            yield return www;
+            try
+            {
+                yield return www;
+            }
+            finally
+            {
+                // A request stopped while it waits (StopAllCoroutines in Init) clears the busy flag too.
+                if (checkActioning)
+                    inActioning = false;
+            }
 
             try
             {
