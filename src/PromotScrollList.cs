@@ -397,7 +397,7 @@ namespace PromotSystem
                 itemParent.pivot = Vector2.one * 0.5f;
                 //不增加margin
                 itemParent.offsetMin = Vector2.zero;
-                itemParent.offsetMax = Vector2.one;
+                itemParent.offsetMax = Vector2.zero;
             }
         }
         public float CaculateAdditionLayoutSize(RectTransform.Axis axis)
