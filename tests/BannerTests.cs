@@ -9,7 +9,7 @@ namespace PromotSystem.Tests
         public void BannerIsPlacedByTypeAndPositionThenHiddenAndDestroyed()
         {
             PromotSystemManagers manager = StartManager();
-            Assert.True(RunUntil(() => manager.IsPromotBannerReady()));
+            Assert.True(RunUntilImagesLoaded(manager, PromotResourceType.Icon));
 
             manager.ShowBannerAd(new PromotBannerShowOptions(PromotBannerPosition.Top, PromotBannerType.Banner));
             PromotBanner banner = Object.FindObjectOfType<PromotBanner>();

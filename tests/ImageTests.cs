@@ -10,7 +10,9 @@ namespace PromotSystem.Tests
         public void StartDownloadsTheImagesOfTheFirstGamesOfEachKind()
         {
             PromotSystemManagers manager = StartManager();
-            Assert.True(RunUntil(() => manager.IsPromotBannerReady() && manager.IsPromotInterstitialReady()));
+
+            Assert.True(RunUntilImagesLoaded(manager, PromotResourceType.Icon));
+            Assert.True(RunUntilImagesLoaded(manager, PromotResourceType.InterstitialHouseAd));
 
             List<PromotResourceInfoLoader> icons = PromotResourceInfoLoaderArray.GetLoaders(ref manager.items, PromotResourceType.Icon);
             List<PromotResourceInfoLoader> interstitials = PromotResourceInfoLoaderArray.GetLoaders(ref manager.items, PromotResourceType.InterstitialHouseAd);

@@ -68,6 +68,14 @@ namespace PromotSystem.Tests
             return false;
         }
 
+        /// <summary>
+        /// Runs frames until every image loader of that type that the manager made has loaded.
+        /// </summary>
+        protected static bool RunUntilImagesLoaded(PromotSystemManagers manager, PromotResourceType type)
+        {
+            return RunUntil(() => PromotResourceInfoLoaderArray.GetLoaders(ref manager.items, type).TrueForAll(x => x.state == PromotResourceInfoLoaderState.Success));
+        }
+
         protected int EventCount(string path)
         {
             lock (server.Events)

@@ -9,15 +9,15 @@ namespace PromotSystem.Tests
         public void SoftResetKeepsLoadedImagesAndFullResetStartsOver()
         {
             PromotSystemManagers manager = StartManager();
-            Assert.True(RunUntil(() => manager.IsPromotInterstitialReady()));
+            Assert.True(RunUntilImagesLoaded(manager, PromotResourceType.InterstitialHouseAd));
             manager.ShowInterstitialAds();
             PromotResourceInfoLoader loaded = manager.items.Find(x => x.resourceType == PromotResourceType.InterstitialHouseAd).loaders[0];
             Assert.Equal(PromotResourceInfoLoaderState.Success, loaded.state);
 
             manager.Init(false);
+            Assert.Equal(0, manager.promotGamesCount);
             EngineLoop.Frame();
             Assert.Null(Object.FindObjectOfType<PromotInterstital>());
-            Assert.Equal(0, manager.promotGamesCount);
             Assert.True(RunUntil(() => manager.promotGamesCount == 5));
             Assert.Contains(loaded, manager.items.Find(x => x.resourceType == PromotResourceType.InterstitialHouseAd).loaders);
             Assert.Equal(1, EventCount("/statistic/game/start"));

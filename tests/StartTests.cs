@@ -13,7 +13,7 @@ namespace PromotSystem.Tests
 
             Assert.True(manager.enablePromot);
             Assert.Equal("https://play.google.com/store/apps/details?id=com.example.puzzle", manager.promotFlag.game_url);
-            Assert.Equal(1, EventCount("/statistic/game/start"));
+            Assert.True(RunUntil(() => EventCount("/statistic/game/start") == 1));
             Assert.Equal(5, manager.promotGamesCount);
             // Interstitial candidates are the games marked so; full-screen ones start from the same list.
             List<PromotResponseBodyGameInfoAndResource> interstitials = Field<List<PromotResponseBodyGameInfoAndResource>>(manager, "promotInstitalGames");
