@@ -181,88 +181,29 @@ namespace UnityEngine
 
     /// <summary>A rectangle from its lower-left corner (x, y) and its size.</summary>
     [Serializable]
-    public struct Rect : IEquatable<Rect>
+    public struct Rect
     {
-        [SerializeField] float xMinValue;
-        [SerializeField] float yMinValue;
-        [SerializeField] float widthValue;
-        [SerializeField] float heightValue;
+        public float x;
+        public float y;
+        public float width;
+        public float height;
 
         public Rect(float x, float y, float width, float height)
         {
-            xMinValue = x;
-            yMinValue = y;
-            widthValue = width;
-            heightValue = height;
-        }
-
-        public float x
-        {
-            get { return xMinValue; }
-            set { xMinValue = value; }
-        }
-
-        public float y
-        {
-            get { return yMinValue; }
-            set { yMinValue = value; }
-        }
-
-        public float width
-        {
-            get { return widthValue; }
-            set { widthValue = value; }
-        }
-
-        public float height
-        {
-            get { return heightValue; }
-            set { heightValue = value; }
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
         }
 
         public Vector2 position
         {
-            get { return new Vector2(xMinValue, yMinValue); }
-            set
-            {
-                xMinValue = value.x;
-                yMinValue = value.y;
-            }
+            get { return new Vector2(x, y); }
         }
 
         public Vector2 size
         {
-            get { return new Vector2(widthValue, heightValue); }
-            set
-            {
-                widthValue = value.x;
-                heightValue = value.y;
-            }
-        }
-
-        public static bool operator ==(Rect a, Rect b)
-        {
-            return a.Equals(b);
-        }
-
-        public static bool operator !=(Rect a, Rect b)
-        {
-            return !a.Equals(b);
-        }
-
-        public bool Equals(Rect other)
-        {
-            return xMinValue.Equals(other.xMinValue) && yMinValue.Equals(other.yMinValue) && widthValue.Equals(other.widthValue) && heightValue.Equals(other.heightValue);
-        }
-
-        public override bool Equals(object other)
-        {
-            return other is Rect && Equals((Rect)other);
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(xMinValue, yMinValue, widthValue, heightValue);
+            get { return new Vector2(width, height); }
         }
 
         public override string ToString()

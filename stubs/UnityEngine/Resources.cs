@@ -20,26 +20,12 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> loaded = new Dictionary<string, GameObject>();
 
         /// <summary>
-        /// The prefab at that path (built once and kept), or the component of type T on its root.
-        /// Null, with an error logged, when there is no such file or it cannot be read.
+        /// The prefab at that path (built once and kept). Null, with an error logged, when there is
+        /// no such file or it cannot be read.
         /// </summary>
         public static T Load<T>(string path) where T : Object
         {
-            GameObject prefab = LoadPrefab(path);
-            if (prefab == null)
-            {
-                return null;
-            }
-            if (prefab is T)
-            {
-                return (T)(Object)prefab;
-            }
-            if (typeof(Component).IsAssignableFrom(typeof(T)))
-            {
-                return prefab.GetComponent<T>();
-            }
-            Debug.LogError("Resources.Load: " + path + " is a prefab, not a " + typeof(T).Name);
-            return null;
+            return LoadPrefab(path) as T;
         }
 
         internal static void ClearCache()
@@ -354,59 +340,19 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>A type by its full name, from the loaded assemblies or those they reference.</summary>
+        /// <summary>A type by its full name, from the loaded assemblies.</summary>
         static Type FindType(string fullName)
         {
             Type type;
-            if (typesByName.TryGetValue(fullName, out type))
+            if (!typesByName.TryGetValue(fullName, out type))
             {
-                return type;
-            }
-            Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
-            type = FindIn(assemblies, fullName);
-            if (type == null)
-            {
-                foreach (Assembly assembly in assemblies)
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    foreach (AssemblyName reference in assembly.GetReferencedAssemblies())
-                    {
-                        try
-                        {
-                            type = Assembly.Load(reference).GetType(fullName, false);
-                        }
-                        catch (Exception)
-                        {
-                            type = null;
-                        }
-                        if (type != null)
-                        {
-                            break;
-                        }
-                    }
-                    if (type != null)
-                    {
-                        break;
-                    }
+                    type = type ?? assembly.GetType(fullName, false);
                 }
-            }
-            if (type != null)
-            {
                 typesByName[fullName] = type;
             }
             return type;
-        }
-
-        static Type FindIn(Assembly[] assemblies, string fullName)
-        {
-            foreach (Assembly assembly in assemblies)
-            {
-                Type type = assembly.GetType(fullName, false);
-                if (type != null)
-                {
-                    return type;
-                }
-            }
-            return null;
         }
 
         void Error(string message)
