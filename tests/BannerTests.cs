@@ -44,7 +44,9 @@ namespace PromotSystem.Tests
             GameObject dialog = new GameObject("Dialog");
             GameObject shop = new GameObject("Shop");
 
+            Assert.True(banner.gameObject.activeSelf);
             PromotSystemManagers.LockBanner(dialog);
+            Assert.False(banner.gameObject.activeSelf);
             PromotSystemManagers.LockBanner(shop);
             manager.ShowBannerAd();
             Assert.False(banner.gameObject.activeSelf);
@@ -52,7 +54,12 @@ namespace PromotSystem.Tests
 
             PromotSystemManagers.UnLockBanner(dialog);
             Assert.False(banner.gameObject.activeSelf);
+            PromotSystemManagers.UnLockBanner(shop);
+            Assert.True(banner.gameObject.activeSelf);
+            Assert.True(PromotSystemManagers.IsInShowingBanner());
+
             // A destroyed lock owner no longer holds the banner back.
+            PromotSystemManagers.LockBanner(shop);
             Object.Destroy(shop);
             EngineLoop.Frame();
             manager.ShowBannerAd();
