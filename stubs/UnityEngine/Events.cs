@@ -31,27 +31,6 @@ namespace UnityEngine.Events
         [NonSerialized]
         internal List<Delegate> listeners = new List<Delegate>();
 
-        public int GetPersistentEventCount()
-        {
-            return persistentCalls.Count;
-        }
-
-        public Object GetPersistentTarget(int index)
-        {
-            return persistentCalls[index].target;
-        }
-
-        public string GetPersistentMethodName(int index)
-        {
-            return persistentCalls[index].methodName;
-        }
-
-        /// <summary>Removes the runtime listeners; the persistent calls stay.</summary>
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         internal void AddPersistentCall(Object target, string methodName)
         {
             PersistentCall call = new PersistentCall();

@@ -36,12 +36,6 @@ namespace UnityEngine
             get { return new Vector2(1f, 0f); }
         }
 
-        /// <summary>Component-wise product.</summary>
-        public static Vector2 Scale(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x * b.x, a.y * b.y);
-        }
-
         public static Vector2 operator +(Vector2 a, Vector2 b)
         {
             return new Vector2(a.x + b.x, a.y + b.y);

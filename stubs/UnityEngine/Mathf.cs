@@ -67,42 +67,11 @@ namespace UnityEngine
         {
             return (int)Math.Floor(f);
         }
-
-        public static float Abs(float f)
-        {
-            return Math.Abs(f);
-        }
-
-        public static int Abs(int value)
-        {
-            return Math.Abs(value);
-        }
-
-        /// <summary>From a to b by t, with t kept within 0..1.</summary>
-        public static float Lerp(float a, float b, float t)
-        {
-            return a + (b - a) * Clamp01(t);
-        }
-
-        /// <summary>Moves current towards target by at most maxDelta, without passing it.</summary>
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Math.Abs(target - current) <= maxDelta)
-            {
-                return target;
-            }
-            return current + Math.Sign(target - current) * maxDelta;
-        }
     }
 
     public static class Random
     {
         static System.Random generator = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
 
         /// <summary>An integer from min (included) to max (excluded); min when max is not above min.</summary>
         public static int Range(int min, int max)

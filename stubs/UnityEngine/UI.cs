@@ -18,11 +18,6 @@ namespace UnityEngine.UI
     /// </summary>
     public class ScrollRect : MonoBehaviour
     {
-        [SerializeField]
-        float horizontalPosition;
-        [SerializeField]
-        float verticalPosition;
-
         [field: SerializeField]
         public RectTransform content { get; set; }
 
@@ -41,34 +36,6 @@ namespace UnityEngine.UI
 
         [field: SerializeField]
         public Scrollbar verticalScrollbar { get; set; }
-
-        /// <summary>The horizontal scrollbar's value when there is one.</summary>
-        public float horizontalNormalizedPosition
-        {
-            get { return horizontalScrollbar != null ? horizontalScrollbar.value : horizontalPosition; }
-            set
-            {
-                horizontalPosition = Mathf.Clamp01(value);
-                if (horizontalScrollbar != null)
-                {
-                    horizontalScrollbar.value = value;
-                }
-            }
-        }
-
-        /// <summary>The vertical scrollbar's value when there is one.</summary>
-        public float verticalNormalizedPosition
-        {
-            get { return verticalScrollbar != null ? verticalScrollbar.value : verticalPosition; }
-            set
-            {
-                verticalPosition = Mathf.Clamp01(value);
-                if (verticalScrollbar != null)
-                {
-                    verticalScrollbar.value = value;
-                }
-            }
-        }
 
         void Update()
         {
@@ -177,12 +144,6 @@ namespace UnityEngine.UI
 
         [field: SerializeField]
         public float minHeight { get; set; } = -1f;
-
-        [field: SerializeField]
-        public float preferredWidth { get; set; } = -1f;
-
-        [field: SerializeField]
-        public float preferredHeight { get; set; } = -1f;
     }
 
     /// <summary>Base of what would be drawn; nothing is.</summary>
