@@ -68,12 +68,12 @@ namespace PromotSystem
 
                     try
                     {
-                        AndroidJavaClass unity_player_class = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                        AndroidJavaObject current_activity = unity_player_class.GetStatic<AndroidJavaObject>("currentActivity");
-                        AndroidJavaObject package_manager = current_activity.Call<AndroidJavaObject>("getPackageManager");
+                        using AndroidJavaClass unity_player_class = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                        using AndroidJavaObject current_activity = unity_player_class.GetStatic<AndroidJavaObject>("currentActivity");
+                        using AndroidJavaObject package_manager = current_activity.Call<AndroidJavaObject>("getPackageManager");
                         // A non-null launch intent means an app with that package is installed and
                         // launchable.
-                        AndroidJavaObject package = package_manager.Call<AndroidJavaObject>("getLaunchIntentForPackage", new object[] {
+                        using AndroidJavaObject package = package_manager.Call<AndroidJavaObject>("getLaunchIntentForPackage", new object[] {
                         testPnameForPackage
                     });
                         isSuccess = package != null;

@@ -378,7 +378,8 @@ namespace PromotSystem
         {
             // Hashes into lower-case hex, two digits per byte; the comparison is case-sensitive,
             // so an upper-case checksum never matches.
-            byte[] retVal = System.Security.Cryptography.MD5.Create().ComputeHash(bs);
+            using System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create();
+            byte[] retVal = md5.ComputeHash(bs);
             string result = "";
             for (int i = 0; i < retVal.Length; i++)
             {

@@ -108,29 +108,31 @@ namespace PromotSystem
         }
         private void UpdateScrollSizeState()
         {
-            PromotDetailFillItem.SetActive(emptyItemFlags, items.Count == 0);
-            PromotDetailFillItem.SetActive(hasItemsFlags, items.Count != 0);
+            PromotDetailFillItem.SetActive(emptyItemFlags, infos.Count == 0);
+            PromotDetailFillItem.SetActive(hasItemsFlags, infos.Count != 0);
             // The loading marker and the drag-to-load marker are mutually exclusive, both need at
-            // least one item, and both hide once everything is loaded.
-            PromotDetailFillItem.SetActive(loadingMoreContentFlags, items.Count > 0 && request.InRequesting && !hasLoadAllContent);
-            PromotDetailFillItem.SetActive(dragToLoadMoreContentFlags, items.Count > 0 && !request.InRequesting && !hasLoadAllContent);
+            // least one entry, and both hide once everything is loaded.
+            PromotDetailFillItem.SetActive(loadingMoreContentFlags, infos.Count > 0 && request.InRequesting && !hasLoadAllContent);
+            PromotDetailFillItem.SetActive(dragToLoadMoreContentFlags, infos.Count > 0 && !request.InRequesting && !hasLoadAllContent);
             PromotDetailFillItem.SetActive(hasLoadAllContentFlags, hasLoadAllContent);
             CaculateScrollContentSize();
         }
         public void SetInfos(List<PromotResponseBodyGameInfoAndResource> list)
         {
             infos.Clear();
+            hasLoadAllContent = false;
             AddInfos(list);
 
         }
         public void AddInfos(List<PromotResponseBodyGameInfoAndResource> list)
         {
-            // An empty page is treated as the end of the data; nothing is filled and only the
-            // markers and size update.
+            // An empty page is treated as the end of the data; nothing is filled, cards left over
+            // from entries that SetInfos cleared are hidden, and the markers and size update.
             if (list.Count == 0)
             {
                 //小于请求上限  所有数据加载完毕
                 hasLoadAllContent = true;
+                FillInfos(infos.Count, -1);
                 UpdateScrollSizeState();
                 return;
             }

@@ -901,8 +901,10 @@ namespace PromotSystem
                     PromotDebug.PrintMessage("RequestUnPromotListSuccess Reach End page :" + unPromotGamesCurrentPage, this.gameObject);
                     // A page with no games sets the page number to -1, which
                     // HasReachUnPromotListEnd treats as the end; later requests then report
-                    // failure without contacting the server.
+                    // failure without contacting the server. No game can replace an installed
+                    // one, so the promoted list is handed out as it is.
                     unPromotGamesCurrentPage = -1;
+                    InvokePromotGameInfosCallback();
                 }
                 else
                 {
@@ -1265,10 +1267,7 @@ namespace PromotSystem
         }
         public PromotResponseBodyGameInfoAndResource GetPromotFullScreenInterstitialInfo(bool requireReady, PromotResponseBodyGameInfoAndResource cullItem = null)
         {
-            // The full-screen ready list is built from promotInstitalGames, not
-            // promotFullScreenInstitalGames, so it holds only interstitial games that also have
-            // the full-screen resource types.
-            return GetPromotInfo(requireReady, ref promotFullScreenInstitalResourceReadyGames, promotInstitalGames, cullItem, preLoadPromotInstitalResourceCount, promotFullScreenInstitalResourceTypes);
+            return GetPromotInfo(requireReady, ref promotFullScreenInstitalResourceReadyGames, promotFullScreenInstitalGames, cullItem, preLoadPromotInstitalResourceCount, promotFullScreenInstitalResourceTypes);
         }
 
         public bool IsPromotBannerReady()

@@ -281,6 +281,8 @@ namespace PromotSystem
                 // A request stopped while it waits (StopAllCoroutines in Init) clears the busy flag too.
                 if (checkActioning)
                     inActioning = false;
+                // From here on the flag belongs to any guarded request that a callback starts.
+                checkActioning = false;
             }
 
             try
@@ -335,8 +337,8 @@ namespace PromotSystem
             }
             finally
             {
-                // Runs on every exit path, including the yield breaks, so the busy flag cannot
-                // stay set after this request ends.
+                // Runs on every exit path, including the yield breaks; the flag was already
+                // cleared after the wait, so a request started by a callback keeps its own.
                 if (checkActioning)
                     inActioning = false;
             }

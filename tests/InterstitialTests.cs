@@ -26,7 +26,12 @@ namespace PromotSystem.Tests
         [Fact]
         public void FullScreenInterstitialShowsOnceItsImageIsLoaded()
         {
+            // Interstitials here need a type that the list does not ask for, so only the
+            // full-screen list keeps its candidates.
+            Object.Instantiate(Resources.Load<GameObject>("PromotSystemManagers"));
+            SetField(PromotSystemManagers.Instance(), "promotInstitalResourceTypes", new[] { PromotResourceType.RectangleHouseAd });
             PromotSystemManagers manager = StartManager();
+            Assert.False(manager.IsPromotInterstitialReady());
             // The first ask starts the full-screen images loading.
             Assert.True(RunUntil(() => manager.IsPromotFullScreenInterstitialReady()));
 

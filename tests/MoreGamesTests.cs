@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -50,6 +51,31 @@ namespace PromotSystem.Tests
             others.ScrollToEnd();
             EngineLoop.Frame(0.6f);
             Assert.Equal(1, bar.value);
+
+            // Starting the list over takes the first page again, and loading can go on.
+            others.Init();
+            Assert.Equal(3, others.infos.Count);
+            Assert.False(others.hasLoadAllContent);
+            Assert.True(others.dragToLoadMoreContentFlags[0].activeSelf);
+            // An empty list hides every card and shows the empty marker.
+            others.SetInfos(new List<PromotResponseBodyGameInfoAndResource>());
+            Assert.True(others.items.TrueForAll(item => !item.gameObject.activeSelf));
+            Assert.True(others.emptyItemFlags[0].activeSelf);
+        }
+
+        [Fact]
+        public void PromotedGamesComeWhenNoOtherGameIsLeftToReplaceAnInstalledOne()
+        {
+            PromotSystemManagers manager = StartManager();
+            AndroidJavaObject.installedPackages.Add("com.example.mahjong");
+            manager.Init(false);
+            // The service has eight other games in pages of three, so page 4 comes back empty.
+            SetField(manager, "unPromotGamesCurrentPage", 4);
+
+            manager.OpenPromotMoreGames(false);
+            PromotScrollList promoted = null;
+            Assert.True(RunUntil(() => (promoted = Object.FindObjectOfType<PromotScrollList_PromotGames>()) != null && promoted.infos.Count == 4));
+            Assert.True(manager.HasReachUnPromotListEnd());
         }
     }
 }

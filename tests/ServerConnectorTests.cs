@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using PromotSystem;
 using UnityEngine;
 using Xunit;
@@ -27,6 +29,9 @@ namespace PromotSystem.Tests
             Assert.True(flag.enable_promote_other);
             Assert.Equal("https://itunes.apple.com/developer/id1100000001", flag.account_url);
             Assert.False(ServerConnector.inActioning);
+            // The signed timestamp is the milliseconds since 1970 of now.
+            long stamp = long.Parse((string)typeof(ServerConnector).GetMethod("GetTimeStamp", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+            Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - stamp, 0, 1000);
         }
 
         [Fact]
